@@ -12,7 +12,6 @@ namespace GSTR_Mailer.Tests
     /// Jobs 1 to 4, with stubs/start's stand-ins running: the rows each test puts into
     /// FAR_GSTR_2A_DASHBOARD go through Form1 and the mail web service into run/outbox.
     /// </summary>
-    [Collection("Dashboard")]
     public class MailerTests
     {
         static readonly string Outbox = Path.Combine(RepositoryRoot(), "run", "outbox");
