@@ -18,8 +18,8 @@ namespace GSTR_Mailer.Tests
 
         static MailerTests()
         {
-            // Mono's settings provider reads the entry assembly's config, which the test host lacks, so
-            // Form1's mail service URL is taken from the test's copy of the program's App.config.
+            // Mono's settings provider doesn't read the test domain's config file, so Form1's mail
+            // service URL is taken from there: the test's copy of the program's App.config.
             var section = (ClientSettingsSection)ConfigurationManager.GetSection("applicationSettings/GSTR_Mailer.Properties.Settings");
             Properties.Settings.Default["GSTR_Mailer_MailService_Mail_WebServices"] =
                 section.Settings.Get("GSTR_Mailer_MailService_Mail_WebServices").Value.ValueXml.InnerText;
@@ -70,12 +70,12 @@ namespace GSTR_Mailer.Tests
 
         static string Body(string mail)
         {
-            return Regex.Split(mail, "\r?\n\r?\n", RegexOptions.None)[1];
+            return Regex.Split(mail, @"\r?\n\r?\n")[1];
         }
 
         static string Header(string mail, string name)
         {
-            return mail.Split('\n').Select(line => line.TrimEnd('\r'))
+            return Regex.Split(mail, @"\r?\n\r?\n")[0].Split('\n').Select(line => line.TrimEnd('\r'))
                 .Where(line => line.StartsWith(name + ": ")).Select(line => line.Substring(name.Length + 2)).SingleOrDefault();
         }
 
