@@ -125,7 +125,7 @@ namespace Oracle.DataAccess.Client
 
     public sealed class OracleCommand : IDisposable
     {
-        // A :name placeholder outside a quoted string.
+        // A :name placeholder; quoted strings and names are matched only to be kept as they are.
         private static readonly Regex Placeholder = new Regex(@"'[^']*'|""[^""]*""|:(\w+)");
         internal readonly OracleConnection Connection;
 
@@ -181,6 +181,7 @@ namespace Oracle.DataAccess.Client
 
         public void Dispose()
         {
+            // Nothing to release: each execution makes its own MariaDB command.
         }
     }
 
