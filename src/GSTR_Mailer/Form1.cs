@@ -17,8 +17,8 @@ namespace GSTR_Mailer
 
         /// <summary>
         /// Runs the whole job when the form loads. It refreshes the dashboard table, then sends one
-        /// mail per division code and a combined one. If the refresh throws, support gets the
-        /// exception message instead.
+        /// mail per division code and a combined one, and closes the form. If the refresh throws,
+        /// support gets the exception message instead.
         /// </summary>
         private void Form1_Load(object sender, EventArgs e)
         {
@@ -37,8 +37,8 @@ namespace GSTR_Mailer
                 DivisionWiseMail("5");        
                 // "ALL" renders every division's columns in one table for management.
                 DivisionWiseMail("ALL");
-                
-                  
+                this.Close();
+                this.Dispose();
             }
             catch (Exception EX)
             {
@@ -508,17 +508,12 @@ namespace GSTR_Mailer
                     }
                  
                     ws.MailSend("GSTR Supplier Reco<donotreply@company.example>",MailTO, MailCC, MailBCC, "GST Supplier Reco", htmlbody);                   
-                    
-                this.Close();
-                    this.Dispose();
             }
                 else
                 {
                     // With no rows for today, support gets a notice with the run time instead of
                     // the report.
                     ws.MailSend("it.support@company.example", "it.support@company.example", "", "", "GST Supplier Reco - Error ", "No Data Found for Today" + DateTime.Now.ToString());
-                    this.Close();
-                    this.Dispose();
                 }
         }
             catch (Exception EX)
@@ -526,9 +521,6 @@ namespace GSTR_Mailer
                 // Any exception, including a failed conversion or a database error, mails only the
                 // message text to support.
                 ws.MailSend("it.support@company.example", "it.support@company.example", "", "", "GST Supplier Reco - Error ",EX.Message.ToString());
-                this.Close();
-                
-                this.Dispose();
             }
 }  
 
