@@ -345,7 +345,6 @@ public class operation
         }
         cmd.ExecuteNonQuery();
         var ds = new DataSet();
-        int Count = 0;
         for (int index = 0; index <= refcr - 1; index++)
         {
             // Cursors are read from the caller's array starting at index 3, so the first three
@@ -361,9 +360,6 @@ public class operation
                     da.Fill(ds, refCursors[index]);
                 }
             }
-
-            // Count is incremented but never read.
-            Count = Count + 1;
         }
         cmd.Dispose();
         return ds;
