@@ -382,10 +382,8 @@ namespace GSTR_Mailer
                         // AddMonths handles the year rollover, so a January run takes December of
                         // the previous year.
                         DateTime dt = DateTime.Now.AddMonths(-1);
-                        DateTime StartDate = new DateTime(dt.Year, dt.Month, 1);
                         var day = DateTime.DaysInMonth(dt.Year, dt.Month);
-                        DateTime lastDay = new DateTime(dt.Year, dt.Month, day);
-                        new_dt = lastDay;
+                        new_dt = new DateTime(dt.Year, dt.Month, day);
                     }
                     else
                     {
