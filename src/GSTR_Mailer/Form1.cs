@@ -42,7 +42,7 @@ namespace GSTR_Mailer
             }
             catch (Exception EX)
             {
-                ws.MailSend("it.support@company.example", "it.support@company.example", "", "", "GST Supplier Reco - Error ", EX.Message.ToString());
+                ws.MailSend("it.support@company.example", "it.support@company.example", "", "", "GST Supplier Reco - Error ", EX.Message);
                 this.Close();
                 this.Dispose();
             }
@@ -518,7 +518,7 @@ namespace GSTR_Mailer
             {
                 // Any exception, including a failed conversion or a database error, mails only the
                 // message text to support.
-                ws.MailSend("it.support@company.example", "it.support@company.example", "", "", "GST Supplier Reco - Error ",EX.Message.ToString());
+                ws.MailSend("it.support@company.example", "it.support@company.example", "", "", "GST Supplier Reco - Error ",EX.Message);
             }
 }  
 
