@@ -9,8 +9,8 @@ using Xunit;
 namespace GSTR_Mailer.Tests
 {
     /// <summary>
-    /// Jobs 1 to 4, with stubs/start's stand-ins running: the rows each test puts into
-    /// FAR_GSTR_2A_DASHBOARD go through Form1 and the mail web service into run/outbox.
+    /// The daily run and the division reports, with stubs/start's stand-ins running: the rows each
+    /// test puts into FAR_GSTR_2A_DASHBOARD go through Form1 and the mail web service into run/outbox.
     /// </summary>
     public class MailerTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace GSTR_Mailer.Tests
 {
     /// <summary>
-    /// Jobs 5 to 9: operation against the running MariaDB, each test on tables of its own.
+    /// operation against the running MariaDB, each test on tables of its own.
     /// </summary>
     public class OperationTests
     {
