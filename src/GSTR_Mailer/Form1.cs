@@ -37,15 +37,13 @@ namespace GSTR_Mailer
                 DivisionWiseMail("5");        
                 // "ALL" renders every division's columns in one table for management.
                 DivisionWiseMail("ALL");
-                this.Close();
-                this.Dispose();
             }
             catch (Exception EX)
             {
                 ws.MailSend("it.support@company.example", "it.support@company.example", "", "", "GST Supplier Reco - Error ", EX.Message);
-                this.Close();
-                this.Dispose();
             }
+            this.Close();
+            this.Dispose();
             
         }
         
